@@ -110,12 +110,12 @@ namespace 文字转语音.Common
         /// <summary>
         /// 请求链接
         /// </summary>
-        public static string BaseUrl_data = "http://wibiz.tts-service.example";
+        public static string BaseUrl_data = UserInfo.GetSettingString("BaseUrl_data") is { Length: > 0 } url ? url : "http://wibiz.tts-service.example";
 
         /// <summary>
         /// 数据请求链接
         /// </summary>
-        public static string BaseUrl_mainData = "http://windows.tts-service.example";
+        public static string BaseUrl_mainData = UserInfo.GetSettingString("BaseUrl_mainData") is { Length: > 0 } url ? url : "http://windows.tts-service.example";
 
     }
 }

@@ -12,7 +12,7 @@ namespace 文字转语音.Views
         {
             InitializeComponent();
             // Each instance gets its own view model; state isn't shared.
-            DataContext = new BackgroundMusicViewModel();
+            DataContext = new WorkSpaceViewModel();
         }
     }
 }

@@ -16,7 +16,7 @@ namespace 文字转语音.Views
             InitializeComponent();
             // Replaces any inherited DataContext; bindings below resolve against this fresh view
             // model.
-            DataContext = new DubbingAnchorViewModel();
+            DataContext = new WorkSpaceViewModel();
         }
     }
 }

@@ -107,7 +107,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
                 }
                 else
                 {
-                    DrarozoTools.DownloadSave(AudioUrl, "mp3", OneAudio.Text+"_3");
+                    PyeTools.DownloadSave(AudioUrl, "mp3", OneAudio.Text+"_3");
                     TransData("");
                 }
             }

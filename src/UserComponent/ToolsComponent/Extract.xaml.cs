@@ -77,7 +77,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
                 }
                 else
                 {
-                    DrarozoTools.DownloadSave(AudioUrl, "mp3", OneAudio.Text + "_修改");
+                    PyeTools.DownloadSave(AudioUrl, "mp3", OneAudio.Text + "_修改");
                     TransData("");
                 }
             }

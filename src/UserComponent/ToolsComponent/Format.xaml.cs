@@ -73,7 +73,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
             {
                 AudioUrl = result["mp3Url"].ToString();
                 // ForamtType is used both as the target format and as the saved file's extension.
-                DrarozoTools.DownloadSave(AudioUrl, ForamtType, OneAudio.Text + "2");
+                PyeTools.DownloadSave(AudioUrl, ForamtType, OneAudio.Text + "2");
                 TransData("");
             }
 

@@ -67,7 +67,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
             {
                 // The file is saved as mp4 with a suffix added to the source name. The panel
                 // closes only after a non-null result.
-                DrarozoTools.DownloadSave(result["resUrl"].ToString(), "mp4", OneAudio.Text + "_md5修改");
+                PyeTools.DownloadSave(result["resUrl"].ToString(), "mp4", OneAudio.Text + "_md5修改");
                 TransData("");
             }
 

@@ -91,7 +91,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
         {
 
             Growl.Info("正在生成...");
-            JObject reault = await RequestApi.videoParse(new JObject { { "url", text.Text } });
+            JObject reault = await RequestApi.VideoParse(new JObject { { "url", text.Text } });
             if (reault != null)
             {
                 // The reply carries its own code; only 200 counts as success, and any other code

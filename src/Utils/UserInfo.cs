@@ -1,0 +1,37 @@
+using System.Configuration;
+
+namespace 文字转语音.Utils
+{
+    /// <summary>
+    /// The program's settings: the appSettings of its .config file, whose defaults App.config
+    /// ships. A key never set reads as "", and a stored value is written to the file at once.
+    /// </summary>
+    public class UserInfo
+    {
+        private static readonly object settingsLock = new object();
+
+        private static Configuration Open()
+        {
+            return ConfigurationManager.OpenExeConfiguration(typeof(UserInfo).Assembly.Location);
+        }
+
+        public static string GetSettingString(string key)
+        {
+            lock (settingsLock)
+            {
+                return Open().AppSettings.Settings[key]?.Value ?? "";
+            }
+        }
+
+        public static void UpdateSettingString(string key, string value)
+        {
+            lock (settingsLock)
+            {
+                var config = Open();
+                config.AppSettings.Settings.Remove(key);
+                config.AppSettings.Settings.Add(key, value);
+                config.Save(ConfigurationSaveMode.Modified);
+            }
+        }
+    }
+}
