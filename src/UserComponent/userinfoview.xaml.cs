@@ -87,6 +87,7 @@ namespace 文字转语音.UserComponent
         {
             var result = await RequestApi.getBills(null);
             recordsOfConsumptionList.Clear();
+            recordsOfConsumptionList.AddRange(result["history"]?.ToObject<List<RecordsOfConsumptionModle>>() ?? new());
             // "history" must be a JSON array or be absent; absent leaves the list without items.
             recordsOfConsumption.ItemsSource = (JArray)result["history"]!;
         }

@@ -546,7 +546,7 @@ namespace 文字转语音.Views
                 this.ClickLogin(null, null);
                 return;
             }
-            if (UserInfo.GetSettingString("vipstatus") != "1" && UserInfo.GetSettingString("isinsvip") != "1")
+            if (UserInfo.GetSettingString("vipStatus") != "1" && UserInfo.GetSettingString("isinsvip") != "1")
             {
                 this.ClickVip(null, null);
                 return;

@@ -67,7 +67,7 @@ public partial class WorkSpace : UserControl
             this.text.Text = val;
         };
 
-        // The bindings for SelectedAnchor, and therefore anchorInfo.Tag, resolve against this
+        // The bindings for anchor, and therefore anchorInfo.Tag, resolve against this
         // instance. Every synthesis reads the chosen voice from that Tag.
         this.DataContext = new WorkSpaceViewModel();
     }

@@ -74,7 +74,8 @@ namespace 文字转语音.Views
             anchorNameForWokrsdetail.Text = worksModel.anchorName;
             backgroundMusicNameForWokrsdetail.Text = worksModel.musicname;
             string lrcurl = worksModel.lrcUrl;
-            string url = lrcurl != null && lrcurl.Contains("com") ? "http://windows.voicestudio.example/oss" + lrcurl.Split("com")[1] : null;
+            string lrcProxy = UserInfo.GetSettingString("LrcProxyUrl").Length > 0 ? UserInfo.GetSettingString("LrcProxyUrl") : "http://windows.voicestudio.example/oss";
+            string url = lrcurl != null && lrcurl.Contains("com") ? lrcProxy + lrcurl.Split("com")[1] : null;
             HttpClient httpClient = new HttpClient();
             if (url == null) { Growl.Info("作品已过期，请重新合成!"); return; }
             string str = "";
@@ -289,8 +290,8 @@ namespace 文字转语音.Views
         public TimeSpan GetTime(string str)
         {
             // Expects "[mm:ss.xx]". The first field goes into minutes, the second into seconds,
-            // and the fraction digits are used as a millisecond count. For example, "[01:05.20]"
-            // gives 1 min 5 s 20 ms, i.e. 65020 ms.
+            // and the fraction digits are hundredths. For example, "[01:05.50]" gives 1 min
+            // 5.5 s, i.e. 65500 ms.
             string tstr = str.Substring(1, 8);
             int hours = Convert.ToInt32(tstr.Split(':')[0]);
             int m = 0;
@@ -298,7 +299,7 @@ namespace 文字转语音.Views
             if (tstr.Split(':')[1].IndexOf(".") != -1)
             {
                 m = Convert.ToInt32(tstr.Split(':')[1].Split('.')[0]);
-                s = Convert.ToInt32(tstr.Split(':')[1].Split('.')[1]);
+                s = Convert.ToInt32(tstr.Split(':')[1].Split('.')[1]) * 10;
             }
             else
             {

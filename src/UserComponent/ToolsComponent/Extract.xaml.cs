@@ -60,8 +60,8 @@ namespace 文字转语音.UserComponent.ToolsComponent
             var valuePairs1 = new Newtonsoft.Json.Linq.JObject
             {
                 { "channels", sd },
-                { "samplingRate", bt },
-                { "bitRate", cy },
+                { "samplingRate", cy },
+                { "bitRate", bt },
                 { "mp3url", SelectAudioUrl },
                 { "workType", 2 }
             };
