@@ -1,0 +1,88 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading.Tasks;
+using Newtonsoft.Json.Linq;
+using TtsService;
+using 文字转语音.Api;
+using 文字转语音.Common;
+using 文字转语音.Utils;
+
+namespace Tests
+{
+    /// <summary>
+    /// The service stand-in, started once on a free loopback port, with the program's addresses
+    /// pointed at it; and what the tests measure media with.
+    /// </summary>
+    public static class TestService
+    {
+        public static readonly HttpClient Http = new HttpClient();
+
+        private static readonly Lazy<Service> service = new Lazy<Service>(() =>
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var started = new Service(port);
+            AppDomain.CurrentDomain.ProcessExit += delegate { started.Dispose(); };
+            APP.BaseUrl_mainData = started.BaseUrl;
+            UserInfo.UpdateSettingString("OssUploadUrl", started.StorageUrl);
+            return started;
+        });
+
+        public static Service Service => service.Value;
+
+        /// <summary>Signs in as LoginView does and makes that user the caller.</summary>
+        public static async Task<string> SignIn(string telephone)
+        {
+            _ = Service;
+            await RequestApi.sendAuthCode(new JObject { { "telephone", telephone } });
+            var login = await RequestApi.thirdPartyLogin(new JObject { { "telephone", telephone }, { "authtype", "SMS" } });
+            APP.UserId = login["userid"].ToString();
+            return APP.UserId;
+        }
+
+        public static async Task<JObject> Speak(string text, string bgMusic = "", JObject advance = null)
+        {
+            _ = Service;
+            return await RequestApi.Synth(new JObject
+            {
+                { "text", text }, { "anchor", "tx_101018" }, { "gender", "1" }, { "speed", 0 }, { "bgMusic", bgMusic },
+                { "advance", advance ?? new JObject() }, { "isEmotion", 0 }, { "degree", "" }, { "style", "" }
+            });
+        }
+
+        public static async Task<string> Download(string url)
+        {
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + Path.GetExtension(new Uri(url).AbsolutePath));
+            await File.WriteAllBytesAsync(path, await Http.GetByteArrayAsync(url));
+            return path;
+        }
+
+        /// <summary>ffprobe's value of one entry, e.g. "format=duration" or "stream=channels".</summary>
+        public static async Task<string> Probe(string url, string entry)
+        {
+            return Run("ffprobe", "-v", "error", "-select_streams", "a:0", "-show_entries", entry, "-of", "csv=p=0", await Download(url)).Trim();
+        }
+
+        public static async Task<double> Seconds(string url) => double.Parse(await Probe(url, "format=duration"), System.Globalization.CultureInfo.InvariantCulture);
+
+        public static string Run(string program, params string[] args)
+        {
+            var start = new ProcessStartInfo(program) { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var arg in args)
+            {
+                start.ArgumentList.Add(arg);
+            }
+            using var process = Process.Start(start);
+            var error = process.StandardError.ReadToEndAsync();
+            string output = process.StandardOutput.ReadToEnd();
+            process.WaitForExit();
+            return output + error.Result;
+        }
+    }
+}
