@@ -8,6 +8,7 @@ using TencentCloud.Asr.V20190614;
 using TencentCloud.Asr.V20190614.Models;
 using TencentCloud.Common;
 using TencentCloud.Common.Profile;
+using Media = TtsService.Media;
 using Xunit;
 using 文字转语音.Api;
 using 文字转语音.Common;
@@ -175,7 +176,7 @@ namespace Tests
             Assert.InRange(await Seconds(copy), voiceSeconds - 0.1, voiceSeconds + 0.1);
 
             string video = (await RequestApi.GenerateMp4(new JObject { { "coverUrl", " " }, { "imageUrl", " " }, { "musicUrl", voice } }))["mp4Url"].ToString();
-            string streams = Run("ffprobe", "-v", "error", "-show_entries", "stream=codec_type", "-of", "csv=p=0", await Download(video));
+            string streams = Media.Run("ffprobe", "-v", "error", "-show_entries", "stream=codec_type", "-of", "csv=p=0", await Download(video));
             Assert.Contains("video", streams);
             Assert.Contains("audio", streams);
         }
@@ -231,7 +232,7 @@ namespace Tests
 
         private static double MeanVolume(string path)
         {
-            var match = Regex.Match(Run("ffmpeg", "-i", path, "-af", "volumedetect", "-f", "null", "-"), @"mean_volume: (-?[\d.]+) dB");
+            var match = Regex.Match(Media.Run("ffmpeg", "-i", path, "-af", "volumedetect", "-f", "null", "-"), @"mean_volume: (-?[\d.]+) dB");
             return double.Parse(match.Groups[1].Value, System.Globalization.CultureInfo.InvariantCulture);
         }
 

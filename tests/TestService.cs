@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Http;
@@ -66,23 +65,9 @@ namespace Tests
         /// <summary>ffprobe's value of one entry, e.g. "format=duration" or "stream=channels".</summary>
         public static async Task<string> Probe(string url, string entry)
         {
-            return Run("ffprobe", "-v", "error", "-select_streams", "a:0", "-show_entries", entry, "-of", "csv=p=0", await Download(url)).Trim();
+            return Media.Run("ffprobe", "-v", "error", "-select_streams", "a:0", "-show_entries", entry, "-of", "csv=p=0", await Download(url)).Trim();
         }
 
         public static async Task<double> Seconds(string url) => double.Parse(await Probe(url, "format=duration"), System.Globalization.CultureInfo.InvariantCulture);
-
-        public static string Run(string program, params string[] args)
-        {
-            var start = new ProcessStartInfo(program) { RedirectStandardOutput = true, RedirectStandardError = true };
-            foreach (var arg in args)
-            {
-                start.ArgumentList.Add(arg);
-            }
-            using var process = Process.Start(start);
-            var error = process.StandardError.ReadToEndAsync();
-            string output = process.StandardOutput.ReadToEnd();
-            process.WaitForExit();
-            return output + error.Result;
-        }
     }
 }

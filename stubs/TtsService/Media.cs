@@ -13,6 +13,8 @@ namespace TtsService
         /// <summary>espeak-ng speaks 16-bit mono PCM at this rate.</summary>
         public const int Rate = 22050;
 
+        /// <summary>Runs a program to its end and gives what it printed, standard output first;
+        /// throws when it fails.</summary>
         public static string Run(string program, params string[] args)
         {
             var start = new ProcessStartInfo(program) { RedirectStandardOutput = true, RedirectStandardError = true };
@@ -28,7 +30,7 @@ namespace TtsService
             {
                 throw new InvalidOperationException(program + " failed: " + error.Result);
             }
-            return output;
+            return output + error.Result;
         }
 
         public static void Ffmpeg(params string[] args)
