@@ -24,8 +24,8 @@ namespace Tests
             UserInfo.UpdateSettingString(key, "值2");
 
             Assert.Equal("值2", UserInfo.GetSettingString(key));
-            string file = typeof(UserInfo).Assembly.Location + ".config";
-            Assert.Contains("值2", File.ReadAllText(file));
+            var reloaded = System.Configuration.ConfigurationManager.OpenExeConfiguration(typeof(UserInfo).Assembly.Location);
+            Assert.Equal("值2", reloaded.AppSettings.Settings[key].Value);
         }
 
         [Fact]

@@ -10,16 +10,16 @@ namespace 文字转语音.Utils
     {
         private static readonly object settingsLock = new object();
 
-        private static Configuration Open()
-        {
-            return ConfigurationManager.OpenExeConfiguration(typeof(UserInfo).Assembly.Location);
-        }
+        /// <summary>
+        /// The file is read once; every change is written back at once.
+        /// </summary>
+        private static readonly Configuration config = ConfigurationManager.OpenExeConfiguration(typeof(UserInfo).Assembly.Location);
 
         public static string GetSettingString(string key)
         {
             lock (settingsLock)
             {
-                return Open().AppSettings.Settings[key]?.Value ?? "";
+                return config.AppSettings.Settings[key]?.Value ?? "";
             }
         }
 
@@ -27,7 +27,6 @@ namespace 文字转语音.Utils
         {
             lock (settingsLock)
             {
-                var config = Open();
                 config.AppSettings.Settings.Remove(key);
                 config.AppSettings.Settings.Add(key, value);
                 config.Save(ConfigurationSaveMode.Modified);
