@@ -28,6 +28,11 @@ namespace Tests
         public async Task SignInGivesAnUnpaidUserAndNeedsAPhone()
         {
             _ = Service;
+            APP.UserId = "";
+            var signedOut = await RequestApi.getBills(null);
+            Assert.Equal("1", signedOut["status"].ToString());
+            Assert.Null(signedOut["history"]);
+
             var code = await RequestApi.sendAuthCode(new JObject { { "telephone", "13800000001" } });
             Assert.True(code["authcode"].ToString().Length >= 4);
 

@@ -766,7 +766,7 @@ namespace 文字转语音.Views
                 url = "https://downloads.ttsapp.example/windows/app/wzzyyOthers_update.new";
             }
             // 地址 
-            string URL = url;
+            string URL = UserInfo.GetSettingString("UpdateUrl") is { Length: > 0 } updateUrl ? updateUrl + url.Substring(url.IndexOf("/windows/app/")) : url;
                              //文件夹位置，当前目录
             string currPath = System.IO.Directory.GetCurrentDirectory();
             //文件名

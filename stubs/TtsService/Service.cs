@@ -34,6 +34,8 @@ namespace TtsService
         /// <summary>What was said in a file, by the SHA-256 of its bytes.</summary>
         private readonly Dictionary<string, string> transcripts = new Dictionary<string, string>();
         private readonly Random random = new Random();
+        /// <summary>The calls that act for the signed-in user.</summary>
+        private static readonly string[] UserCalls = { "getPaymentInfo", "getBills", "SendInvoice", "managerUserWorks", "getUserWorks" };
         private int lastId;
 
         public string BaseUrl { get; }
@@ -47,7 +49,7 @@ namespace TtsService
 
         public Service(int port)
         {
-            BaseUrl = "http://127.0.0.1:" + port;
+            BaseUrl = "http://localhost:" + port;
             Directory.CreateDirectory(folder);
             listener.Prefixes.Add(BaseUrl + "/");
             listener.Start();
@@ -155,6 +157,13 @@ namespace TtsService
         private JObject Call(string cmd, JObject caller, JObject param)
         {
             string userid = caller["userid"]?.ToString() ?? "";
+            lock (gate)
+            {
+                if (UserCalls.Contains(cmd) && !users.ContainsKey(userid))
+                {
+                    return new JObject { ["status"] = "1", ["descinfo"] = "请先登录" };
+                }
+            }
             switch (cmd)
             {
                 case "sendAuthCode":
@@ -162,6 +171,8 @@ namespace TtsService
                     {
                         string code = random.Next(100000, 1000000).ToString();
                         authCodes[param["telephone"].ToString()] = code;
+                        // The stand-in is the SMS gateway too: the person reads the code here.
+                        Console.WriteLine("SMS to " + param["telephone"] + ": " + code);
                         return new JObject { ["status"] = "0", ["authcode"] = code };
                     }
                 case "thirdPartyLogin":
@@ -269,10 +280,7 @@ namespace TtsService
         {
             lock (gate)
             {
-                if (!users.TryGetValue(userid, out var user))
-                {
-                    return new JObject { ["status"] = "1", ["descinfo"] = "请先登录" };
-                }
+                var user = UserOf(userid);
                 string end = DateTime.Now.AddYears(1).ToString("yyyy-MM-dd");
                 return new JObject
                 {
