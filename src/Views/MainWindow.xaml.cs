@@ -287,6 +287,7 @@ namespace 文字转语音.Views
             {
                 Content = this.worksPage
             };
+            worksPage.GoBack(null, null);
             worksPage.SelecteWorks();
         }
         public void checkedMenu5(object sender, RoutedEventArgs e)
@@ -556,7 +557,7 @@ namespace 文字转语音.Views
             ofd.Title = "文字转语音-选择音视频文件";
             ofd.RestoreDirectory = true;
             ofd.Multiselect = true;
-            ofd.Filter = "音视频文件|*.mp3;*.mp4;*.mav;*.acc;*.ops";
+            ofd.Filter = "音视频文件|*.mp3;*.mp4;*.wav;*.aac;*.opus";
 
             if (ofd.ShowDialog().Value)
             {

@@ -401,6 +401,7 @@ public partial class WorkSpace : UserControl
             if ("4" == mark)
             {
                 mobilePopup.IsOpen = true;
+                erImage.Source = CreateEr.Create(url_);
 
                 playLoading.Visibility = Visibility.Hidden;
                 prePlay.Visibility = Visibility.Visible;
