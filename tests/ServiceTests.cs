@@ -33,10 +33,13 @@ namespace Tests
             Assert.Equal("1", signedOut["status"].ToString());
             Assert.Null(signedOut["history"]);
 
-            var code = await RequestApi.sendAuthCode(new JObject { { "telephone", "13800000001" } });
-            Assert.True(code["authcode"].ToString().Length >= 4);
+            Assert.Null((await RequestApi.sendAuthCode(new JObject { { "telephone", "13800000001" } }))["authcode"]);
+            string code = await AuthCode("13800000001");
+            Assert.True(code.Length >= 4);
+            Assert.Equal("1", (await RequestApi.thirdPartyLogin(new JObject { { "telephone", "13800000001" }, { "authtype", "SMS" } }))["status"].ToString());
+            Assert.Equal("1", (await RequestApi.thirdPartyLogin(new JObject { { "telephone", "13800000001" }, { "authtype", "SMS" }, { "authcode", code + "0" } }))["status"].ToString());
 
-            var login = await RequestApi.thirdPartyLogin(new JObject { { "telephone", "13800000001" }, { "authtype", "SMS" } });
+            var login = await RequestApi.thirdPartyLogin(new JObject { { "telephone", "13800000001" }, { "authtype", "SMS" }, { "authcode", code } });
             Assert.Equal("0", login["status"].ToString());
             Assert.NotEmpty(login["sid"].ToString());
             APP.UserId = login["userid"].ToString();

@@ -3,6 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Newtonsoft.Json.Linq;
 using TtsService;
@@ -35,12 +36,29 @@ namespace Tests
 
         public static Service Service => service.Value;
 
+        /// <summary>Asks for a code as LoginView does and reads it where a person does: the SMS line on the console.</summary>
+        public static async Task<string> AuthCode(string telephone)
+        {
+            _ = Service;
+            var console = Console.Out;
+            var sms = new StringWriter();
+            Console.SetOut(sms);
+            try
+            {
+                await RequestApi.sendAuthCode(new JObject { { "telephone", telephone } });
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+            return Regex.Match(sms.ToString(), "SMS to " + telephone + ": (\\d+)").Groups[1].Value;
+        }
+
         /// <summary>Signs in as LoginView does and makes that user the caller.</summary>
         public static async Task<string> SignIn(string telephone)
         {
-            _ = Service;
-            await RequestApi.sendAuthCode(new JObject { { "telephone", telephone } });
-            var login = await RequestApi.thirdPartyLogin(new JObject { { "telephone", telephone }, { "authtype", "SMS" } });
+            string code = await AuthCode(telephone);
+            var login = await RequestApi.thirdPartyLogin(new JObject { { "telephone", telephone }, { "authtype", "SMS" }, { "authcode", code } });
             APP.UserId = login["userid"].ToString();
             return APP.UserId;
         }

@@ -140,6 +140,7 @@ namespace 文字转语音.UserComponent
         private void DragCompleted(object sender, DragCompletedEventArgs e)
         {
             mediaElement.Position = TimeSpan.FromSeconds(audioSlider.Value);
+            mediaElement.Play();
             Timer.Start();
             prePlay_.Visibility = Visibility.Hidden;
             playing_.Visibility = Visibility.Visible;
@@ -147,7 +148,7 @@ namespace 文字转语音.UserComponent
 
         private void MediaOpened(object sender, RoutedEventArgs e)
         {
-            int totalDuration = mediaElement.NaturalDuration.TimeSpan.Minutes * 60 + mediaElement.NaturalDuration.TimeSpan.Seconds;
+            int totalDuration = (int)mediaElement.NaturalDuration.TimeSpan.TotalSeconds;
             audioSlider.Maximum = totalDuration;
             totalTime.Text = totalDuration + "s";
         }

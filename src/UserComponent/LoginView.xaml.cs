@@ -54,8 +54,7 @@ namespace 文字转语音.UserComponent
                 {
                    {"telephone",MobileText.Text},
                 };
-                var result = await RequestApi.sendAuthCode(data);
-                getCode = result["authcode"].ToString();
+                await RequestApi.sendAuthCode(data);
 
                 var second = 60;
                 var block = sender as TextBlock;
@@ -84,10 +83,11 @@ namespace 文字转语音.UserComponent
 
         private async void clickMobileLogin(object sender, RoutedEventArgs e)
         {
-            if (CodeText.Text.Length >= 4 && CodeText.Text.Equals(getCode))
+            if (CodeText.Text.Length >= 4)
             {
                 //用户请求登录
                 var data = new JObject() {
+                    {"authcode",CodeText.Text},
                     {"name",MobileText.Text},
                     {"authname",MobileText.Text + "AUTH_SUFFIX_PLACEHOLDER"},
                     {"sex",0},

@@ -171,12 +171,13 @@ namespace TtsService
                     {
                         string code = random.Next(100000, 1000000).ToString();
                         authCodes[param["telephone"].ToString()] = code;
-                        // The stand-in is the SMS gateway too: the person reads the code here.
+                        // The stand-in is the SMS gateway too: the person reads the code here. The
+                        // reply doesn't carry it; thirdPartyLogin checks it.
                         Console.WriteLine("SMS to " + param["telephone"] + ": " + code);
-                        return new JObject { ["status"] = "0", ["authcode"] = code };
+                        return new JObject { ["status"] = "0" };
                     }
                 case "thirdPartyLogin":
-                    return Login(param["telephone"]?.ToString() ?? "");
+                    return Login(param["telephone"]?.ToString() ?? "", param["authcode"]?.ToString());
                 case "getPaymentInfo":
                     return Payment(userid);
                 case "getBills":
@@ -257,7 +258,7 @@ namespace TtsService
             }
         }
 
-        private JObject Login(string telephone)
+        private JObject Login(string telephone, string authcode)
         {
             if (telephone.Length == 0)
             {
@@ -265,6 +266,10 @@ namespace TtsService
             }
             lock (gate)
             {
+                if (!authCodes.TryGetValue(telephone, out string sent) || sent != authcode)
+                {
+                    return new JObject { ["status"] = "1", ["descinfo"] = "验证码错误" };
+                }
                 var user = users.Values.FirstOrDefault(known => known.Telephone == telephone);
                 if (user == null)
                 {

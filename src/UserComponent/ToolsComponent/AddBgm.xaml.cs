@@ -170,8 +170,8 @@ namespace 文字转语音.UserComponent.ToolsComponent
         }
         private void MediaOpened(object sender, RoutedEventArgs e)
         {
-            // Minutes and seconds are combined into whole seconds, e.g. 1:05 gives 65.
-            TotalTime = mediaElement.NaturalDuration.TimeSpan.Minutes*60+ mediaElement.NaturalDuration.TimeSpan.Seconds;
+            // Whole seconds, e.g. 1:05 gives 65 and 1:00:05 gives 3605.
+            TotalTime = (int)mediaElement.NaturalDuration.TimeSpan.TotalSeconds;
         }
 
         private void MediaEnded(object sender, RoutedEventArgs e)

@@ -59,6 +59,11 @@ namespace 文字转语音.UserComponent.ToolsComponent
         /// </summary>
         private async void ClickExport(object sender, System.Windows.RoutedEventArgs e)
         {
+            if (SelectAudioUrl == "")
+            {
+                HandyControl.Controls.Growl.Info("请先选择音频...");
+                return;
+            }
             HandyControl.Controls.Growl.Info("正在转换...");
             var valuePairs1 = new Newtonsoft.Json.Linq.JObject
             {
