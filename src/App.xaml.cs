@@ -102,8 +102,8 @@ namespace 文字转语音
                 string versioncode = newversioncode.Split("|")[0];
                 string forcedupgrade = newversioncode.Split("|")[1] ;
                //强制更新
-                var  newversioncode1 = int.Parse(versioncode.Replace(".", ""));
-                var agentVersions = int.Parse("1.1.0".Replace(".", ""));
+                var  newversioncode1 = new Version(versioncode);
+                var agentVersions = new Version("1.1.0");
                 if (agentVersions < newversioncode1)
                 {
                     if ("1" == forcedupgrade)

@@ -328,7 +328,7 @@ namespace 文字转语音.ViewModels
                     ObservableCollection<DubbingAnchorSampleModel> sampleDatas = new ObservableCollection<DubbingAnchorSampleModel>();
                     foreach (JToken sample in samples)
                     {
-                        var sampleDat = new DubbingAnchorSampleModel(sample["degree"].ToString(), sample["desc"].ToString(), sample["name"].ToString(), sample["style"].ToString(), sample["url"].ToString(), anchor["id"].ToString(), "../Assets/Images/moods/.png");
+                        var sampleDat = new DubbingAnchorSampleModel(sample["degree"].ToString(), sample["desc"].ToString(), sample["name"].ToString(), sample["style"].ToString(), sample["url"].ToString(), anchor["id"].ToString(), "../Assets/Images/moods/" + sample["style"]?.ToString() + ".png");
                         sampleDatas.Add(sampleDat);
                     }
                     var anchorDatas = new DubbingAnchorModel(anchor["id"].ToString(), anchor["name"].ToString(), anchor["vaild"].ToString(), anchor["url"].ToString(), anchor["desc"].ToString(), anchor["country"].ToString(), anchor["price"].ToString(), anchor["gender"].ToString(), anchor["type"].ToString(), anchor["lg"].ToString(), anchor["character"].ToString(), anchor["icon"].ToString(), anchor["tag"].ToString(), anchor["issvip"].ToString(), sampleDatas, false, "0", "0");
@@ -462,7 +462,7 @@ namespace 文字转语音.ViewModels
                     this.anchorName = item["name"].ToString();
                     this.anchorCharacter = item["character"].ToString();
                     bool doSample = false;
-                    if (o.ToString() == "4")
+                    if (this.selectedAnchorType == "4")
                     {
                         doSample = true;
                     }
@@ -496,7 +496,7 @@ namespace 文字转语音.ViewModels
                     // The chosen anchor is rebuilt with only the picked sample, and doSample is
                     // set to true so the emotion sample shows.
                     var sampleDatess = new ObservableCollection<DubbingAnchorSampleModel>();
-                    var sampleDat = new DubbingAnchorSampleModel(anchorSample.degree.ToString(), anchorSample.desc.ToString(), anchorSample.name.ToString(), anchorSample.style.ToString(), anchorSample.url.ToString(), item["id"].ToString(), "../Assets/Images/moods/.png");
+                    var sampleDat = new DubbingAnchorSampleModel(anchorSample.degree.ToString(), anchorSample.desc.ToString(), anchorSample.name.ToString(), anchorSample.style.ToString(), anchorSample.url.ToString(), item["id"].ToString(), "../Assets/Images/moods/" + anchorSample.style + ".png");
                     sampleDatess.Add(sampleDat);
                     bool doSample = true;
                     this.anchor = new DubbingAnchorModel(item["id"].ToString(), item["name"].ToString(), item["vaild"].ToString(), item["url"].ToString(), item["desc"].ToString(), item["country"].ToString(), item["price"].ToString(), item["gender"].ToString(), item["type"].ToString(), item["lg"].ToString(), item["character"].ToString(), item["icon"].ToString(), item["tag"].ToString(), item["issvip"].ToString(), sampleDatess, doSample, item["index"].ToString(), "0");
@@ -508,13 +508,22 @@ namespace 文字转语音.ViewModels
         public ObservableCollection<TypeSelectionModle> BGMTypes { get; set; } = new ObservableCollection<TypeSelectionModle>();
         public ObservableCollection<BackgroundMusicModel> BGMDatas { get; set; } = new ObservableCollection<BackgroundMusicModel>();
         public RelayCommandBase SelectBgmTypeCommand { get; set; }
+        /// <summary>
+        /// Counts the music list requests; only the reply to the latest one fills BGMDatas.
+        /// </summary>
+        private int bgmRequests;
         private async void SelectBgmType(object o)
         {
-            this.BGMDatas.Clear();
+            int request = ++this.bgmRequests;
             // o must be a boxed int from 1 to 12, the id of a BGMTypes entry; id 1 reads items[0].
             // A string parameter fails the unboxing cast. The whole music list is fetched again on
             // every selection, and BGMTypes must stay in the same order as the server's "items".
             JArray items = (JArray)(await RequestApi.queryOnlineMusicList(null))["items"][(int)o - 1]["item"];
+            if (request != this.bgmRequests)
+            {
+                return;
+            }
+            this.BGMDatas.Clear();
             foreach (JObject item in items)
             {
                 var bgmData = new BackgroundMusicModel(item["id"].ToString(), item["name"].ToString(), item["url"].ToString());
@@ -524,8 +533,13 @@ namespace 文字转语音.ViewModels
         private async void initBGMDatas()
         {
             // Loads the first category, which matches 轻音乐 being the preselected entry in
-            // initBGMTypes.
+            // initBGMTypes, unless a category is chosen before it arrives.
+            int request = ++this.bgmRequests;
             JArray items = (JArray)(await RequestApi.queryOnlineMusicList(null))["items"][0]["item"];
+            if (request != this.bgmRequests)
+            {
+                return;
+            }
             foreach (JObject item in items)
             {
                 var bgmData = new BackgroundMusicModel(item["id"].ToString(), item["name"].ToString(), item["url"].ToString());

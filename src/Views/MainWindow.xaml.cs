@@ -398,7 +398,16 @@ namespace 文字转语音.Views
                 this.loading_improtCopywritingForLink.Visibility = Visibility.Hidden;
                 return;
             }
-            var taskId = getTaskId(folderUrl);
+            string taskId;
+            try
+            {
+                // The recognition call waits on the network, so it runs off the UI thread.
+                taskId = await System.Threading.Tasks.Task.Run(() => getTaskId(folderUrl));
+            }
+            catch (Exception)
+            {
+                taskId = "";
+            }
             if (!string.IsNullOrEmpty(taskId))
             {
                 Growl.Info("文案解析中...");
@@ -456,11 +465,15 @@ namespace 文字转语音.Views
 
             var timer = new System.Windows.Threading.DispatcherTimer();
             timer.Interval = TimeSpan.FromMilliseconds(1000);
-            timer.Tick += new EventHandler(delegate (object s, EventArgs e)
+            timer.Tick += new EventHandler(async delegate (object s, EventArgs e)
             {
-                JObject jsonObj = JObject.Parse(JsonConvert.DeserializeObject(DescribeTaskStatusResponse.ToJsonString(client.DescribeTaskStatusSync(req))).ToString());
                 try
                 {
+                    // The status call waits on the network: it runs off the UI thread, with the
+                    // timer paused meanwhile so that ticks don't overlap.
+                    timer.Stop();
+                    JObject jsonObj = JObject.Parse(JsonConvert.DeserializeObject(DescribeTaskStatusResponse.ToJsonString(await System.Threading.Tasks.Task.Run(() => client.DescribeTaskStatusSync(req)))).ToString());
+                    timer.Start();
                     if (jsonObj["Data"]["Status"].ToString() == "2")
                     {
                         string result = (jsonObj["Data"]["Result"]).ToString();
@@ -539,7 +552,7 @@ namespace 文字转语音.Views
             this.showPopup.Visibility = Visibility.Collapsed;
         }
         #region 上传文件获取文案
-        private void ChooseImprotCopywritingOfMedio(object sender, MouseButtonEventArgs e)
+        private async void ChooseImprotCopywritingOfMedio(object sender, MouseButtonEventArgs e)
         {
             //验证登录
             if (UserInfo.GetSettingString("userid").Trim().Length == 0)
@@ -570,7 +583,17 @@ namespace 文字转语音.Views
                 Growl.Info("音视频文件解析中...");
                 this.loading_improtCopywritingForMedio.Visibility = Visibility.Visible;
                 //音视频转文案
-                var taskId = getTaskId(url.ToString());
+                string taskId;
+                try
+                {
+                    taskId = await System.Threading.Tasks.Task.Run(() => getTaskId(url.ToString()));
+                }
+                catch (Exception)
+                {
+                    Growl.Warning("解析失败");
+                    this.loading_improtCopywritingForMedio.Visibility = Visibility.Hidden;
+                    return;
+                }
                 DescribeTaskStatus(taskId, "2");
             }
         }
@@ -849,6 +872,13 @@ namespace 文字转语音.Views
         private void wc_DownloadFileCompleted(object sender, AsyncCompletedEventArgs e)
         {
             this.showDownloadPropress.Visibility = Visibility.Collapsed;
+            if (e.Error != null)
+            {
+                // A failed download offers the update again instead of installing.
+                Growl.Error("新版本下载失败，请稍后重试");
+                (UserInfo.GetSettingString("newversioncode").EndsWith("|1") ? this.showMandatoryUpdatePopup : this.showUpgradePopup).Visibility = Visibility.Visible;
+                return;
+            }
             this.showDownloadComplete.Visibility = Visibility.Visible;
         }
         #endregion

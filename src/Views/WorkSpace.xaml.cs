@@ -405,17 +405,23 @@ public partial class WorkSpace : UserControl
 
                 playLoading.Visibility = Visibility.Hidden;
                 prePlay.Visibility = Visibility.Visible;
+                playLoading_.Visibility = Visibility.Hidden;
+                prePlay_.Visibility = Visibility.Visible;
             }
             else if ("5" == mark)
             {
                 PyeTools.DownloadSave(ossLrcUrl, "lrc", time.ToString() + "字幕");
                 playLoading.Visibility = Visibility.Hidden;
                 prePlay.Visibility = Visibility.Visible;
+                playLoading_.Visibility = Visibility.Hidden;
+                prePlay_.Visibility = Visibility.Visible;
             }
             else if ("6" == mark)
             {
                 playLoading.Visibility = Visibility.Hidden;
                 prePlay.Visibility = Visibility.Visible;
+                playLoading_.Visibility = Visibility.Hidden;
+                prePlay_.Visibility = Visibility.Visible;
                 DownMp4(url_,time);
             }
             else
@@ -433,22 +439,28 @@ public partial class WorkSpace : UserControl
             return null;
         }
 
-        // Only whole-text requests become the reuse key, so previewing a single sentence (mark 3)
-        // never replaces the cached full-script URL. The key is stored before the request is
-        // awaited.
+        JObject jObject = await RequestApi.Synth(synthData);
+        if (jObject?["ossMp3Url"] == null)
+        {
+            if ("2" != mark)
+            {
+                playLoading.Visibility = Visibility.Hidden;
+                playLoading_.Visibility = Visibility.Hidden;
+                prePlay.Visibility = Visibility.Visible;
+                prePlay_.Visibility = Visibility.Visible;
+            }
+            Growl.Info("合成失败，请稍后重试或联系客服.");
+            return null;
+        }
+        string ossMp3Url = jObject["ossMp3Url"].ToString();
+        // Only whole-text requests become the reuse key, with their mp3 and subtitle URLs, so
+        // previewing a single sentence (mark 3) never replaces them. The key is stored only once
+        // the request has succeeded. Save reads ossLrcUrl right after Synth("2").
         if (mark != "3")
         {
             param_ = synthData;
-        }
-
-        JObject jObject = await RequestApi.Synth(synthData);
-        string ossMp3Url = jObject["ossMp3Url"].ToString();
-        // Unlike url_, this is overwritten for every mark, including 3. Save reads it right after
-        // Synth("2"), so it always holds the subtitle URL of the most recent request.
-        ossLrcUrl = jObject["ossLrcUrl"].ToString();//字幕
-        if (mark != "3")
-        {
             url_ = ossMp3Url;
+            ossLrcUrl = jObject["ossLrcUrl"].ToString();//字幕
         }
 
         if ("2" == mark)
@@ -462,17 +474,23 @@ public partial class WorkSpace : UserControl
 
             playLoading.Visibility = Visibility.Hidden;
             prePlay.Visibility = Visibility.Visible;
+            playLoading_.Visibility = Visibility.Hidden;
+            prePlay_.Visibility = Visibility.Visible;
         }
         else if ("5" == mark)
         {
             PyeTools.DownloadSave(ossLrcUrl, "lrc", time.ToString() + "字幕");
             playLoading.Visibility = Visibility.Hidden;
             prePlay.Visibility = Visibility.Visible;
+            playLoading_.Visibility = Visibility.Hidden;
+            prePlay_.Visibility = Visibility.Visible;
         }
         else if ("6" == mark)
         {
             playLoading.Visibility = Visibility.Hidden;
             prePlay.Visibility = Visibility.Visible;
+            playLoading_.Visibility = Visibility.Hidden;
+            prePlay_.Visibility = Visibility.Visible;
             DownMp4(url_, time);
         }
         else
@@ -643,6 +661,11 @@ public partial class WorkSpace : UserControl
         // This must finish before the array is built, because Synth("2") is what sets ossLrcUrl.
         // It returns the mp3 URL, either cached or fresh.
         var ossMp3Url = await Synth("2");
+        if (ossMp3Url == null)
+        {
+            this._mainWindow.synthLoading.Visibility = Visibility.Hidden;
+            return;
+        }
 
         JObject files = new JObject();
         JArray array = new JArray();
@@ -689,12 +712,17 @@ public partial class WorkSpace : UserControl
         reqData.Add("fee", dubbingAnchorModel.name);//主播名称
 
         JObject obj = await RequestApi.managerUserWorks(reqData);
-        if ("0" == obj["status"].ToString())
+        if ("0" == obj?["status"]?.ToString())
         {
             showToastPopup.IsOpen = false;
             Growl.Success("作品【" + this.worksName.Text + "】保存成功");
             this._mainWindow.synthLoading.Visibility = Visibility.Hidden;
             _mainWindow.checkedMenu4(null, null);
+        }
+        else
+        {
+            this._mainWindow.synthLoading.Visibility = Visibility.Hidden;
+            Growl.Info("作品保存失败，请稍后重试");
         }
 
     }
@@ -746,9 +774,9 @@ public partial class WorkSpace : UserControl
     {
         try
         {
-            // All four boxes are normalized together, so "007" becomes "7". If any box fails to
-            // parse, an empty one included, only cycleTimes is reset to "1" and the others keep
-            // their text.
+            // All four boxes are normalized together, so "007" becomes "7". If the box that was
+            // left fails to parse (empty, or too large for an int), only that box is reset to its
+            // starting value: "1" for cycleTimes and afterText, "0" for the others.
             int str1 = int.Parse(this.cycleTimes.Text);
             int str2 = int.Parse(this.cycleInterval.Text);
             int str3 = int.Parse(this.afterText.Text);
@@ -758,9 +786,9 @@ public partial class WorkSpace : UserControl
             this.afterText.Text = str3.ToString();
             this.beforeText.Text = str4.ToString();
         }
-        catch (FormatException ex)
+        catch (Exception ex) when (ex is FormatException || ex is OverflowException)
         {
-            this.cycleTimes.Text = "1";
+            ((TextBox)sender).Text = sender == this.cycleTimes || sender == this.afterText ? "1" : "0";
         }
     }
 
@@ -1065,7 +1093,7 @@ public partial class WorkSpace : UserControl
     {
         // The maximum is in whole seconds, so a 65.8 s clip gives 65. The timer sets the slider to
         // fractional TotalSeconds, and the Slider clamps any value above this maximum.
-        int time = mediaElement.NaturalDuration.TimeSpan.Minutes * 60 + mediaElement.NaturalDuration.TimeSpan.Seconds;
+        int time = (int)mediaElement.NaturalDuration.TimeSpan.TotalSeconds;
         this.medioSlider.Maximum = time;
     }
 

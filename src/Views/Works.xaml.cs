@@ -41,6 +41,10 @@ namespace 文字转语音.Views
         //定时器
         DispatcherTimer dt;
         /// <summary>
+        /// The media and slider handlers are added on the first open only.
+        /// </summary>
+        private bool handlersAdded;
+        /// <summary>
         /// 歌词字典
         /// </summary>
         public Dictionary<double, LrcModel> Lrcs = new Dictionary<double, LrcModel>();
@@ -106,6 +110,11 @@ namespace 文字转语音.Views
             // Pause opens the media without playing it. MediaOpened switches to Manual so that
             // Play and Pause calls take effect.
             me.LoadedBehavior = MediaState.Pause;
+            if (handlersAdded)
+            {
+                return;
+            }
+            handlersAdded = true;
             me.MediaOpened += delegate (object s, RoutedEventArgs ev)
             {
 
@@ -431,9 +440,11 @@ namespace 文字转语音.Views
         /// </summary>
         public void GoBack(object sender, MouseButtonEventArgs e)
         {
-            // Playback is stopped before the lyric lines are cleared, so no tick highlights a
-            // removed line.
+            // Playback and its timer are stopped before the lyric lines are cleared, so no tick
+            // highlights a removed line, and the next work starts from its first line.
             mediaElement_MediaEnded(null, null);
+            dt?.Stop();
+            foucslrc = null;
             Lrcs.Clear();
             c_lrc_items.Children.Clear();
             showEditWorks.Visibility = Visibility.Collapsed;
