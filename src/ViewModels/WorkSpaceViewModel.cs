@@ -508,9 +508,7 @@ namespace 文字转语音.ViewModels
         public ObservableCollection<TypeSelectionModle> BGMTypes { get; set; } = new ObservableCollection<TypeSelectionModle>();
         public ObservableCollection<BackgroundMusicModel> BGMDatas { get; set; } = new ObservableCollection<BackgroundMusicModel>();
         public RelayCommandBase SelectBgmTypeCommand { get; set; }
-        /// <summary>
-        /// Counts the music list requests; only the reply to the latest one fills BGMDatas.
-        /// </summary>
+        // Only the reply to the latest music list request fills BGMDatas.
         private int bgmRequests;
         private async void SelectBgmType(object o)
         {
