@@ -42,8 +42,6 @@ namespace 文字转语音
 
         protected override void OnStartup(StartupEventArgs e)
         {
-            string pathUrl = Environment.CurrentDirectory;
-
             GetMachineId();
             GetControl();
             base.OnStartup(e);
@@ -102,9 +100,9 @@ namespace 文字转语音
                 string versioncode = newversioncode.Split("|")[0];
                 string forcedupgrade = newversioncode.Split("|")[1] ;
                //强制更新
-                var  newversioncode1 = new Version(versioncode);
-                var agentVersions = new Version("1.1.0");
-                if (agentVersions < newversioncode1)
+                var newVersion = new Version(versioncode);
+                var currentVersion = new Version(APP.CurrentVersion);
+                if (currentVersion < newVersion)
                 {
                     if ("1" == forcedupgrade)
                     {

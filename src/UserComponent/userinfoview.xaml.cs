@@ -8,6 +8,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using 文字转语音.Api;
+using 文字转语音.Common;
 using 文字转语音.Models;
 using 文字转语音.Utils;
 using 文字转语音.Views;
@@ -79,7 +80,7 @@ namespace 文字转语音.UserComponent
             }
 
             // 关于我们的版本号
-            currentVersion.Text = "1.1.0";
+            currentVersion.Text = APP.CurrentVersion;
         }
 
         // 用户消费记录
