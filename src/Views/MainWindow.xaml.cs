@@ -111,9 +111,9 @@ namespace 文字转语音.Views
         }
         public void changeLoginStatus()
         {
-            if (UserInfo.GetSettingString("isinsvip").ToString() == "1")
+            if (UserInfo.GetSettingString("isinsvip") == "1")
             {
-                workSpacePage.text.MaxLength = Int32.Parse("10000");
+                workSpacePage.text.MaxLength = 10000;
                 workSpacePage.textMaxLength.Text = "10000";
             }
 
@@ -241,7 +241,7 @@ namespace 文字转语音.Views
             userName.Text = "登录/注册";
             showCover.Visibility = Visibility.Collapsed;
             showUserinfo.Visibility = Visibility.Collapsed;
-            workSpacePage.text.MaxLength = Int32.Parse("5000");
+            workSpacePage.text.MaxLength = 5000;
             workSpacePage.textMaxLength.Text = "5000";
         }
         #endregion
@@ -433,7 +433,7 @@ namespace 文字转语音.Views
 
             ClientProfile clientProfile = new ClientProfile();
             HttpProfile httpProfile = new HttpProfile();
-            httpProfile.Endpoint = ("asr.tencentcloudapi.com");
+            httpProfile.Endpoint = "asr.tencentcloudapi.com";
             clientProfile.HttpProfile = httpProfile;
             AsrClient client = new AsrClient(cred, "", clientProfile);
             CreateRecTaskRequest req = new CreateRecTaskRequest();
@@ -444,9 +444,9 @@ namespace 文字转语音.Views
             req.SpeakerNumber = 0;
             req.ResTextFormat = 0;
             req.SourceType = 0;
-            req.Url = url.ToString();
-            var result = JObject.Parse(JsonConvert.DeserializeObject(CreateRecTaskResponse.ToJsonString(client.CreateRecTaskSync(req))).ToString());
-            return (result["Data"]["TaskId"]).ToString();
+            req.Url = url;
+            var result = JObject.Parse(CreateRecTaskResponse.ToJsonString(client.CreateRecTaskSync(req)));
+            return result["Data"]["TaskId"].ToString();
         }
         public void DescribeTaskStatus(string taskId, string type)
         {
@@ -457,7 +457,7 @@ namespace 文字转语音.Views
             };
             ClientProfile clientProfile = new ClientProfile();
             HttpProfile httpProfile = new HttpProfile();
-            httpProfile.Endpoint = ("asr.tencentcloudapi.com");
+            httpProfile.Endpoint = "asr.tencentcloudapi.com";
             clientProfile.HttpProfile = httpProfile;
             AsrClient client = new AsrClient(cred, "", clientProfile);
             DescribeTaskStatusRequest req = new DescribeTaskStatusRequest();
@@ -472,11 +472,11 @@ namespace 文字转语音.Views
                     // The status call waits on the network: it runs off the UI thread, with the
                     // timer paused meanwhile so that ticks don't overlap.
                     timer.Stop();
-                    JObject jsonObj = JObject.Parse(JsonConvert.DeserializeObject(DescribeTaskStatusResponse.ToJsonString(await System.Threading.Tasks.Task.Run(() => client.DescribeTaskStatusSync(req)))).ToString());
+                    JObject jsonObj = JObject.Parse(DescribeTaskStatusResponse.ToJsonString(await System.Threading.Tasks.Task.Run(() => client.DescribeTaskStatusSync(req))));
                     timer.Start();
                     if (jsonObj["Data"]["Status"].ToString() == "2")
                     {
-                        string result = (jsonObj["Data"]["Result"]).ToString();
+                        string result = jsonObj["Data"]["Result"].ToString();
                         result = System.Text.RegularExpressions.Regex.Replace(result, @"\[[^\]]+\]", "");
                         Growl.Success("解析成功");
                         if ("1" == type)
@@ -586,7 +586,7 @@ namespace 文字转语音.Views
                 string taskId;
                 try
                 {
-                    taskId = await System.Threading.Tasks.Task.Run(() => getTaskId(url.ToString()));
+                    taskId = await System.Threading.Tasks.Task.Run(() => getTaskId(url));
                 }
                 catch (Exception)
                 {
