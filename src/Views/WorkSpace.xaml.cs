@@ -222,7 +222,7 @@ public partial class WorkSpace : UserControl
             return;
         }
 
-        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)((FrameworkElement)anchorInfo).Tag;
+        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)anchorInfo.Tag;
         // For non-SVIP users, an SVIP voice opens the offer popup, whose free audition calls
         // Synth("1") and is limited to 100 characters.
         if ("1" == dubbingAnchorModel.issvip)//金牌主播，非VIP无法试听
@@ -293,7 +293,7 @@ public partial class WorkSpace : UserControl
             Growl.Info("请输入配音内容");
             return;
         }
-        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)((FrameworkElement)anchorInfo).Tag;
+        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)anchorInfo.Tag;
         // SVIP is checked first, so SVIP members skip the voice check. Otherwise an SVIP voice is
         // refused before VIP status is considered.
         if ("1" == UserInfo.GetSettingString("isinsvip"))
@@ -348,13 +348,13 @@ public partial class WorkSpace : UserControl
             playLoading_.Visibility = Visibility.Visible;
         }
 
-        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)((FrameworkElement)anchorInfo).Tag;
+        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)anchorInfo.Tag;
 
         JObject loopPlay = new JObject();
         loopPlay.Add("afterTextTime", this.afterText.Text);
         loopPlay.Add("beforeTextTime", this.beforeText.Text);
         // A cycle count of 0 is sent as -1. Any other text is passed through unchanged.
-        if ("0" == this.cycleTimes.Text.ToString())//无限循环
+        if ("0" == this.cycleTimes.Text)//无限循环
         {
             loopPlay.Add("loopTime", "-1");
         }
@@ -365,7 +365,7 @@ public partial class WorkSpace : UserControl
         loopPlay.Add("musicEndTime", -1);//背景音乐结束时间
         loopPlay.Add("musicStartTime", 0);
         loopPlay.Add("musicVolumeRatio", this.bgmVoice.Value.ToString());//背景音量
-        loopPlay.Add("textInterval", this.cycleInterval.Text.ToString() == "0" ? "1" : this.cycleInterval.Text.ToString());//文本间隔感
+        loopPlay.Add("textInterval", this.cycleInterval.Text == "0" ? "1" : this.cycleInterval.Text);//文本间隔感
         loopPlay.Add("textVolumeRatio", this.anchorVoice.Value.ToString());// 主播音量
 
         JObject synthData = new JObject();
@@ -612,7 +612,7 @@ public partial class WorkSpace : UserControl
             return;
         }
 
-        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)((FrameworkElement)anchorInfo).Tag;
+        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)anchorInfo.Tag;
         if ("1" == dubbingAnchorModel.issvip)//金牌主播，需要开通SVIP
         {
             if (UserInfo.GetSettingString("isinsvip") != "1")
@@ -629,9 +629,8 @@ public partial class WorkSpace : UserControl
             return;
         }
 
-        // This is the same value as worksNameStr. The suggested name is its first 8 characters;
-        // anything shorter is used whole.
-        if (this.text.Text.Replace("\r\n", "").Trim().Length >= 8)
+        // The suggested name is its first 8 characters; anything shorter is used whole.
+        if (worksNameStr.Length >= 8)
         {
             this.worksName.Text = worksNameStr.Substring(0, 8);
         }
@@ -678,7 +677,7 @@ public partial class WorkSpace : UserControl
         string url = jObject["ossUrl"][0].ToString();
         string lrcUrl = jObject["ossUrl"][1].ToString();
 
-        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)((FrameworkElement)anchorInfo).Tag;
+        DubbingAnchorModel dubbingAnchorModel = (DubbingAnchorModel)anchorInfo.Tag;
 
         JObject reqData = new JObject();
 
@@ -687,13 +686,13 @@ public partial class WorkSpace : UserControl
         reqData.Add("lrcUrl", lrcUrl);
         reqData.Add("speed", Convert.ToInt32((this.speechSpeed.Value * 100) - 50));
         // The placeholder label is saved as an empty music name.
-        reqData.Add("musicName", this.tip12.Text.ToString() == "背景音乐" ? "" : this.tip12.Text.ToString());
+        reqData.Add("musicName", this.tip12.Text == "背景音乐" ? "" : this.tip12.Text);
         reqData.Add("musicUrl", bgMusic);
         reqData.Add("text", FilterTextUtil.filterText(this.text.Text));
         reqData.Add("anchor", dubbingAnchorModel.id);
         reqData.Add("afterTextTime", this.afterText.Text);
         reqData.Add("beforeTextTime", this.beforeText.Text);
-        if ("0" == this.cycleTimes.Text.ToString())//无限循环
+        if ("0" == this.cycleTimes.Text)//无限循环
         {
             reqData.Add("loopTime", "-1");
         }
@@ -704,7 +703,7 @@ public partial class WorkSpace : UserControl
         reqData.Add("musicEndTime", "-1");//背景音乐结束时间
         reqData.Add("musicStartTime", 0);
         reqData.Add("musicVolumeRatio", this.bgmVoice.Value);//背景音量
-        reqData.Add("textInterval", this.cycleInterval.Text.ToString() == "0" ? "1" : this.cycleInterval.Text.ToString());//文本间隔感
+        reqData.Add("textInterval", this.cycleInterval.Text == "0" ? "1" : this.cycleInterval.Text);//文本间隔感
         reqData.Add("textVolumeRatio", this.anchorVoice.Value);// 主播音量
 
         reqData.Add("stopSeconds", "1");//停顿秒数 丢弃
@@ -762,7 +761,7 @@ public partial class WorkSpace : UserControl
         {
             // Every typed chunk must parse as an int, so letters, spaces, '.' and a lone '-' are
             // rejected before they reach the box.
-            var value = int.Parse(e.Text ?? "");
+            int.Parse(e.Text ?? "");
         }
         catch (FormatException ex)
         {
@@ -777,14 +776,14 @@ public partial class WorkSpace : UserControl
             // All four boxes are normalized together, so "007" becomes "7". If the box that was
             // left fails to parse (empty, or too large for an int), only that box is reset to its
             // starting value: "1" for cycleTimes and afterText, "0" for the others.
-            int str1 = int.Parse(this.cycleTimes.Text);
-            int str2 = int.Parse(this.cycleInterval.Text);
-            int str3 = int.Parse(this.afterText.Text);
-            int str4 = int.Parse(this.beforeText.Text);
-            this.cycleTimes.Text = str1.ToString();
-            this.cycleInterval.Text = str2.ToString();
-            this.afterText.Text = str3.ToString();
-            this.beforeText.Text = str4.ToString();
+            int times = int.Parse(this.cycleTimes.Text);
+            int interval = int.Parse(this.cycleInterval.Text);
+            int after = int.Parse(this.afterText.Text);
+            int before = int.Parse(this.beforeText.Text);
+            this.cycleTimes.Text = times.ToString();
+            this.cycleInterval.Text = interval.ToString();
+            this.afterText.Text = after.ToString();
+            this.beforeText.Text = before.ToString();
         }
         catch (Exception ex) when (ex is FormatException || ex is OverflowException)
         {
@@ -838,10 +837,9 @@ public partial class WorkSpace : UserControl
             this.textCount.Text = "0";
             return;
         }
-        string str = "";
         // The count ignores CRLF pairs and leading or trailing whitespace. "ab\r\ncd" shows 4,
         // while MaxLength counts 6.
-        str = this.text.Text.Replace("\r\n", "");
+        string str = this.text.Text.Replace("\r\n", "");
         this.textCount.Text = str.Trim().Length.ToString();
     }
 
@@ -862,8 +860,8 @@ public partial class WorkSpace : UserControl
 
     private void AuditionEmotionalAnchor(object sender, RoutedEventArgs e)
     {
-        DubbingAnchorSampleModel dubbingAnchorModel = (sender as FrameworkElement).DataContext as DubbingAnchorSampleModel;
-        mediaElement.Source = new Uri(dubbingAnchorModel.url);
+        DubbingAnchorSampleModel dubbingAnchorSampleModel = (sender as FrameworkElement).DataContext as DubbingAnchorSampleModel;
+        mediaElement.Source = new Uri(dubbingAnchorSampleModel.url);
         mediaElement.Play();
         prePlay.Visibility = Visibility.Visible;
         playLoading.Visibility = Visibility.Hidden;
@@ -978,8 +976,8 @@ public partial class WorkSpace : UserControl
     {
         if (this.selectText.Length == 1)
         {
-            string str1 = "‘";
-            string str2 = "’";
+            string openQuote = "‘";
+            string closeQuote = "’";
             ArrayList arrayList = PinyinHelper.GetPinYinArray(selectText);
             if (arrayList == null)
             {
@@ -992,7 +990,7 @@ public partial class WorkSpace : UserControl
                 // 200.
                 this.PinYinPopup.Height = 105 + arrayList.Count * 35;
                 this.PinYinBorder.Height = 95 + arrayList.Count * 35;
-                this.PinYinText.Text = str1 + this.selectText + str2;
+                this.PinYinText.Text = openQuote + this.selectText + closeQuote;
                 this.PinYinPopup.IsOpen = true;
             }
         }
@@ -1004,14 +1002,14 @@ public partial class WorkSpace : UserControl
 
     private void PYClickText_Click(object sender, RoutedEventArgs e)
     {
-        Button button1 = sender as Button;
-        if (button1 != null)
+        Button button = sender as Button;
+        if (button != null)
         {
-            string str1 = ((ContentControl)button1).Content.ToString();
+            string reading = button.Content.ToString();
             this.PinYinPopup.IsOpen = false;
             // This replaces the current selection with a "[char=reading]" tag, using the character
             // captured when the selection last changed.
-            this.text.SelectedText = "[" + this.selectText + "=" + str1 + "]";
+            this.text.SelectedText = "[" + this.selectText + "=" + reading + "]";
         }
     }
 
@@ -1038,7 +1036,7 @@ public partial class WorkSpace : UserControl
             _mainWindow.ClickLogin(null, null);
             return;
         }
-        DubbingAnchorModel dubbingAnchorModel = ((FrameworkElement)anchorInfo).Tag as DubbingAnchorModel;
+        DubbingAnchorModel dubbingAnchorModel = anchorInfo.Tag as DubbingAnchorModel;
         if ("1" == dubbingAnchorModel.issvip)//金牌主播，非VIP无法试听
         {
             if (UserInfo.GetSettingString("isinsvip") != "1")
