@@ -302,20 +302,20 @@ namespace 文字转语音.Views
             // and the fraction digits are hundredths. For example, "[01:05.50]" gives 1 min
             // 5.5 s, i.e. 65500 ms.
             string tstr = str.Substring(1, 8);
-            int hours = Convert.ToInt32(tstr.Split(':')[0]);
-            int m = 0;
-            int s = 0;
+            int minutes = Convert.ToInt32(tstr.Split(':')[0]);
+            int seconds = 0;
+            int milliseconds = 0;
             if (tstr.Split(':')[1].IndexOf(".") != -1)
             {
-                m = Convert.ToInt32(tstr.Split(':')[1].Split('.')[0]);
-                s = Convert.ToInt32(tstr.Split(':')[1].Split('.')[1]) * 10;
+                seconds = Convert.ToInt32(tstr.Split(':')[1].Split('.')[0]);
+                milliseconds = Convert.ToInt32(tstr.Split(':')[1].Split('.')[1]) * 10;
             }
             else
             {
-                m = Convert.ToInt32(tstr.Split(':')[1]);
+                seconds = Convert.ToInt32(tstr.Split(':')[1]);
             }
 
-            return new TimeSpan(0, 0, hours, m, s);
+            return new TimeSpan(0, 0, minutes, seconds, milliseconds);
         }
 
         /// <summary>
@@ -377,7 +377,7 @@ namespace 文字转语音.Views
             }
             JArray array = JsonConvert.DeserializeObject<JArray>(UserInfo.GetSettingString("AnchorDatas"));
 
-            JArray AllWorks = (JArray)((JObject)await RequestApi.getUserWorks(null))["items"];
+            JArray AllWorks = (JArray)(await RequestApi.getUserWorks(null))["items"];
             if (AllWorks == null)
             {
                 worksStatus(false);
