@@ -27,8 +27,8 @@ namespace 文字转语音.UserComponent
         /// <summary>
         /// 返回数据
         /// </summary>
-        /// <param name="value1">返回的数据</param>
-        public delegate void CloseCut(String value1);
+        /// <param name="value">返回的数据</param>
+        public delegate void CloseCut(String value);
         public CloseCut closeCut;
         public Splicing()
         {

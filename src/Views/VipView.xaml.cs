@@ -17,7 +17,7 @@ namespace 文字转语音.Views
         /// <summary>
         /// 返回数据
         /// </summary>
-        public delegate void CloseLVip(string value1);
+        public delegate void CloseLVip(string value);
         public CloseLVip closeVip;
 
         private readonly List<VipInfoModel> vipOffers = new List<VipInfoModel>

@@ -14,7 +14,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
     /// </summary>
     public partial class AddBgm : UserControl
     {
-        public delegate void CloseCut(String value1);
+        public delegate void CloseCut(String value);
         /// <summary>
         /// Delay and Continuation are whole seconds from sliders snapped to 0–30; they are sent to
         /// the server in milliseconds.
@@ -84,19 +84,19 @@ namespace 文字转语音.UserComponent.ToolsComponent
             HandyControl.Controls.Growl.Info("正在合成...");
             // The music has to span the lead-in, the recording and the tail. Example: 3 s delay +
             // 2 s tail + 60 s recording = 65 s, sent as 65000.
-            int TempTime = Delay + Continuation + TotalTime;
-            var valuePairs1 = new Newtonsoft.Json.Linq.JObject
+            int musicTime = Delay + Continuation + TotalTime;
+            var valuePairs = new Newtonsoft.Json.Linq.JObject
             {
                 { "bgmurl", SelectAudioUrl2 },
                 { "volume", AudioVolum },
                 { "bgmVolume", BgmVolum },
-                { "musicSeconds", TempTime * 1000 },
+                { "musicSeconds", musicTime * 1000 },
                 { "beforeTextTime", Delay * 1000 },
                 { "mp3url", SelectAudioUrl },
                 {"workType", 6 }
             };
 
-            var result = await RequestApi.SmallTools(valuePairs1);
+            var result = await RequestApi.SmallTools(valuePairs);
             // A null result leaves the panel open, with nothing played or saved.
             if (result != null)
             {

@@ -14,7 +14,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
     /// </summary>
     public partial class Extract : UserControl
     {
-        public delegate void CloseCut(String value1);
+        public delegate void CloseCut(String value);
         public CloseCut? closeCut;
         private MainWindow? _mainWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(window => window is MainWindow) as MainWindow;
         private String SelectAudioUrl = "";
@@ -57,7 +57,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
 
             // workType picks the operation on the shared SmallTools endpoint. This panel sends 2;
             // the other panels send 6 for background music and 3 for format conversion.
-            var valuePairs1 = new Newtonsoft.Json.Linq.JObject
+            var valuePairs = new Newtonsoft.Json.Linq.JObject
             {
                 { "channels", sd },
                 { "samplingRate", cy },
@@ -66,7 +66,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
                 { "workType", 2 }
             };
 
-            var result = await RequestApi.SmallTools(valuePairs1);
+            var result = await RequestApi.SmallTools(valuePairs);
             // A null result leaves the panel open, with nothing played or saved.
             if (result != null)
             {

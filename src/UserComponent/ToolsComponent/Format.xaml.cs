@@ -14,7 +14,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
     /// </summary>
     public partial class Format : UserControl
     {
-        public delegate void CloseCut(String value1);
+        public delegate void CloseCut(String value);
         public CloseCut? closeCut;
         private MainWindow? _mainWindow = Application.Current.Windows.Cast<Window>().FirstOrDefault(window => window is MainWindow) as MainWindow;
         private String SelectAudioUrl = "";
@@ -65,14 +65,14 @@ namespace 文字转语音.UserComponent.ToolsComponent
                 return;
             }
             HandyControl.Controls.Growl.Info("正在转换...");
-            var valuePairs1 = new Newtonsoft.Json.Linq.JObject
+            var valuePairs = new Newtonsoft.Json.Linq.JObject
             {
                 { "audioType", ForamtType },
                 { "mp3url", SelectAudioUrl },
                 { "workType", 3 }
             };
 
-            var result = await RequestApi.SmallTools(valuePairs1);
+            var result = await RequestApi.SmallTools(valuePairs);
             // On a null result the panel stays open and nothing is saved.
             if (result != null)
             {

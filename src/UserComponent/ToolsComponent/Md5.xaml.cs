@@ -14,7 +14,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
     /// </summary>
     public partial class Md5 : UserControl
     {
-        public delegate void CloseCut(String value1);
+        public delegate void CloseCut(String value);
         public CloseCut? closeCut;
         /// <summary>
         /// Looked up once, when the panel is built. If it is null, the login and membership prompts
@@ -56,13 +56,13 @@ namespace 文字转语音.UserComponent.ToolsComponent
                 return;
             }
             HandyControl.Controls.Growl.Info("正在修改...");
-            var valuePairs1 = new Newtonsoft.Json.Linq.JObject
+            var valuePairs = new Newtonsoft.Json.Linq.JObject
             {
                 { "reqUrl", SelectVidioUrl }
             };
             // This uses its own endpoint, Md5modify, rather than SmallTools. The request key is
             // reqUrl and the reply key is resUrl.
-            var result = await RequestApi.Md5modify(valuePairs1);
+            var result = await RequestApi.Md5modify(valuePairs);
             if (result != null)
             {
                 // The file is saved as mp4 with a suffix added to the source name. The panel

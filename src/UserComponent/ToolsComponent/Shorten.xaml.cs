@@ -23,7 +23,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
         /// membership prompt and finished export goes through TransData.
         /// </summary>
         public CloseCut closeCut;
-        public delegate void CloseCut(string value1);
+        public delegate void CloseCut(string value);
 
         /// <summary>
         /// Looked up once, when this control is created. ClickSelect uses it to open the login or
@@ -37,7 +37,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
         /// Pause length in milliseconds. It starts at 120, and shortChanged keeps it in step with
         /// shortSlider.
         /// </summary>
-        private int cy = 120;
+        private int pauseMilliseconds = 120;
 
 
         public Shorten()
@@ -80,10 +80,10 @@ namespace 文字转语音.UserComponent.ToolsComponent
         {
 
             Growl.Info("正在缩短...");
-            JObject reault = await RequestApi.SmallTools(new JObject
+            JObject result = await RequestApi.SmallTools(new JObject
             {
 
-                { "delayThreshold", cy / 1000.0},
+                { "delayThreshold", pauseMilliseconds / 1000.0},
                 { "volumeThreshold", 30},
 
                 { "mp3url", SelectAudioUrl},
@@ -94,10 +94,10 @@ namespace 文字转语音.UserComponent.ToolsComponent
 
             });
             // On a null result nothing else happens, and AudioUrl keeps its previous value.
-            if (reault != null)
+            if (result != null)
             {
 
-                AudioUrl = reault["mp3Url"].ToString();
+                AudioUrl = result["mp3Url"].ToString();
 
                 if (Type == 1)
                 {
@@ -119,9 +119,9 @@ namespace 文字转语音.UserComponent.ToolsComponent
 
 
             // The slider value is truncated to whole milliseconds, so 150.7 becomes 150.
-            cy = (int)(shortSlider.Value);
-            shortText.Text = cy.ToString() + "ms";
-            shortDescText.Text = "注：将时长大于" + cy.ToString() + "毫秒的停顿缩短到" + cy.ToString() + "毫秒";
+            pauseMilliseconds = (int)shortSlider.Value;
+            shortText.Text = pauseMilliseconds.ToString() + "ms";
+            shortDescText.Text = "注：将时长大于" + pauseMilliseconds.ToString() + "毫秒的停顿缩短到" + pauseMilliseconds.ToString() + "毫秒";
 
 
         }

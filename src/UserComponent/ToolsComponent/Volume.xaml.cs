@@ -22,7 +22,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
         /// runs.
         /// </summary>
         public CloseCut closeCut;
-        public delegate void CloseCut(string value1);
+        public delegate void CloseCut(string value);
 
         /// <summary>
         /// Amplification factor sent as a string. It is "1" until the slider first moves.
@@ -99,7 +99,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
         {
 
             Growl.Info("正在生成...");
-            JObject reault = await RequestApi.SmallTools(new JObject
+            JObject result = await RequestApi.SmallTools(new JObject
             {
 
                 { "volume", volume},
@@ -110,10 +110,10 @@ namespace 文字转语音.UserComponent.ToolsComponent
 
 
             });
-            if (reault != null)
+            if (result != null)
             {
 
-                AudioUrl = reault["mp3Url"].ToString();
+                AudioUrl = result["mp3Url"].ToString();
 
                 if (Type == 1)
                 {
@@ -137,7 +137,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
         private void PauseValueChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<double> e)
         {
             // The slider value is truncated to an integer, so 2.9 is sent and shown as "2".
-            volume = ((int)(bsSlider.Value)).ToString();
+            volume = ((int)bsSlider.Value).ToString();
 
             bsDesc.Text = "放大" + volume + "倍";
 

@@ -18,7 +18,7 @@ namespace 文字转语音.UserComponent.ToolsComponent
     {
 
         public CloseCut closeCut;
-        public delegate void CloseCut(string value1);
+        public delegate void CloseCut(string value);
 
         MainWindow _mainWindow = System.Windows.Application.Current.Windows.Cast<System.Windows.Window>().FirstOrDefault(window => window is MainWindow) as MainWindow;
 
@@ -91,17 +91,17 @@ namespace 文字转语音.UserComponent.ToolsComponent
         {
 
             Growl.Info("正在生成...");
-            JObject reault = await RequestApi.VideoParse(new JObject { { "url", text.Text } });
-            if (reault != null)
+            JObject result = await RequestApi.VideoParse(new JObject { { "url", text.Text } });
+            if (result != null)
             {
                 // The reply carries its own code; only 200 counts as success, and any other code
                 // is shown in the message.
-                int a = (int)(reault["code"]);
-                if (a == 200)
+                int code = (int)result["code"];
+                if (code == 200)
                 {
                     if (type == "0")
                     {
-                        Clipboard.SetText(reault["data"]["url"].ToString());
+                        Clipboard.SetText(result["data"]["url"].ToString());
 
                         Growl.Info("链接已经复制");
 
@@ -112,14 +112,14 @@ namespace 文字转语音.UserComponent.ToolsComponent
 
                     // If data.time is absent, the null-conditional gives null and concatenation
                     // treats it as empty, so the name is just "_去水印".
-                    PyeTools.DownloadSave(reault["data"]["url"].ToString(), "mp4", reault["data"]["time"]?.ToString() + "_去水印");
+                    PyeTools.DownloadSave(result["data"]["url"].ToString(), "mp4", result["data"]["time"]?.ToString() + "_去水印");
                     TransData("");
                 }
                 else
                 {
 
 
-                    Growl.Info("解析失败" + a);
+                    Growl.Info("解析失败" + code);
                     return;
                 }
             }
