@@ -495,11 +495,11 @@ namespace 文字转语音.ViewModels
                     this.anchorCharacter = item["character"].ToString();
                     // The chosen anchor is rebuilt with only the picked sample, and doSample is
                     // set to true so the emotion sample shows.
-                    var sampleDatess = new ObservableCollection<DubbingAnchorSampleModel>();
-                    var sampleDat = new DubbingAnchorSampleModel(anchorSample.degree.ToString(), anchorSample.desc.ToString(), anchorSample.name.ToString(), anchorSample.style.ToString(), anchorSample.url.ToString(), item["id"].ToString(), "../Assets/Images/moods/" + anchorSample.style + ".png");
-                    sampleDatess.Add(sampleDat);
+                    var sampleDatas = new ObservableCollection<DubbingAnchorSampleModel>();
+                    var sampleDat = new DubbingAnchorSampleModel(anchorSample.degree, anchorSample.desc, anchorSample.name, anchorSample.style, anchorSample.url, item["id"].ToString(), "../Assets/Images/moods/" + anchorSample.style + ".png");
+                    sampleDatas.Add(sampleDat);
                     bool doSample = true;
-                    this.anchor = new DubbingAnchorModel(item["id"].ToString(), item["name"].ToString(), item["vaild"].ToString(), item["url"].ToString(), item["desc"].ToString(), item["country"].ToString(), item["price"].ToString(), item["gender"].ToString(), item["type"].ToString(), item["lg"].ToString(), item["character"].ToString(), item["icon"].ToString(), item["tag"].ToString(), item["issvip"].ToString(), sampleDatess, doSample, item["index"].ToString(), "0");
+                    this.anchor = new DubbingAnchorModel(item["id"].ToString(), item["name"].ToString(), item["vaild"].ToString(), item["url"].ToString(), item["desc"].ToString(), item["country"].ToString(), item["price"].ToString(), item["gender"].ToString(), item["type"].ToString(), item["lg"].ToString(), item["character"].ToString(), item["icon"].ToString(), item["tag"].ToString(), item["issvip"].ToString(), sampleDatas, doSample, item["index"].ToString(), "0");
                 }
             }
         }
