@@ -58,7 +58,7 @@ namespace 文字转语音.UserComponent
 
                 var second = 60;
                 var block = sender as TextBlock;
-                var originText = block.Text.ToString();
+                var originText = block.Text;
                 block.IsEnabled = false;
                 for (var i = second - 1; i >= 0; i--)
                 {
