@@ -78,7 +78,7 @@ namespace 文字转语音.Views
             anchorNameForWokrsdetail.Text = worksModel.anchorName;
             backgroundMusicNameForWokrsdetail.Text = worksModel.musicname;
             string lrcurl = worksModel.lrcUrl;
-            string lrcProxy = UserInfo.GetSettingString("LrcProxyUrl").Length > 0 ? UserInfo.GetSettingString("LrcProxyUrl") : "http://windows.voicestudio.example/oss";
+            string lrcProxy = UserInfo.GetSettingString("LrcProxyUrl") is { Length: > 0 } proxy ? proxy : "http://windows.voicestudio.example/oss";
             string url = lrcurl != null && lrcurl.Contains("com") ? lrcProxy + lrcurl.Split("com")[1] : null;
             HttpClient httpClient = new HttpClient();
             if (url == null) { Growl.Info("作品已过期，请重新合成!"); return; }
